@@ -32,7 +32,7 @@ public class _Default : System.Web.UI.Page, System.Web.SessionState.IRequiresSes
     {
          if (Page.User.Identity.IsAuthenticated)
         {
-            FormsAuthentication.RedirectFromLoginPage(Login1.UserName, Login1.RememberMeSet);
+            FormsAuthentication.RedirectFromLoginPage(Page.User.Identity.Name, Login1.RememberMeSet);
         }
     }
 
@@ -59,7 +59,7 @@ public class _Default : System.Web.UI.Page, System.Web.SessionState.IRequiresSes
             }
 
         }
-        catch (NullReferenceException)
+        catch (Exception ex) when (ex is NullReferenceException || ex is IndexOutOfRangeException)
         {
             FormsAuthentication.SignOut();
             Session.RemoveAll();
