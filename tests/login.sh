@@ -21,7 +21,7 @@ login() {
 }
 
 check 'north signs in' 'North Street 7' "$(login north n0rth)"
-check 'a signed-in shop is sent on' 'North Street 7' "$(curl -sL -c $jar -b $jar "$url?ReturnUrl=%2f")"
+check 'a signed-in shop is sent on' '8080/$' "$(curl -sL -c $jar -b $jar -o /dev/null -w '%{url_effective}' "$url?ReturnUrl=%2f")"
 check 'a wrong password is refused' 'Username and/or password is incorrect.' "$(login north wrong)"
 check 'east is not activated' 'Account has not been activated.' "$(login east e4st)"
 echo "$passed passed, $failed failed"
