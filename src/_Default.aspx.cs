@@ -12,7 +12,7 @@ public class _Default : System.Web.UI.Page, System.Web.SessionState.IRequiresSes
 {
     protected HtmlHead Head1;
     protected Login Login1;
-    private string data;
+    private string username;
 
     protected DefaultProfile Profile
     {
@@ -46,7 +46,7 @@ public class _Default : System.Web.UI.Page, System.Web.SessionState.IRequiresSes
             using (SqlConnection connection = new SqlConnection(connectionString))
             {
                 SqlCommand cmd = new SqlCommand(selectSQL, connection);
-                cmd.Parameters.AddWithValue("@username", (object)data ?? DBNull.Value);
+                cmd.Parameters.AddWithValue("@username", (object)username ?? DBNull.Value);
                 SqlDataAdapter dap = new SqlDataAdapter(cmd);
                 DataSet ds = new DataSet();
                 dap.Fill(ds, "Shop");
@@ -94,7 +94,7 @@ public class _Default : System.Web.UI.Page, System.Web.SessionState.IRequiresSes
                             break;
 
                         default:
-                            data = Login1.UserName;
+                            username = Login1.UserName;
                             init();
                             FormsAuthentication.RedirectFromLoginPage(Login1.UserName, Login1.RememberMeSet);
                             break;
